@@ -140,7 +140,7 @@ namespace ZenleNo.Dialogs
             }
         }
 
-        private static async Task<Attachment> BuildEPSCard(IDialogContext context)
+        private static async Task<Microsoft.Bot.Connector.Attachment> BuildEPSCard(IDialogContext context)
         {
             var card = new AdaptiveCard();
 
@@ -199,7 +199,7 @@ namespace ZenleNo.Dialogs
         private async Task ProcessMessageFromLuis(IDialogContext context, string message)
         {
             // URI initilized for LUIS
-            string URI = "https://westus.api.cognitive.microsoft.com/luis/v2.0/apps/<LUIS_APP_ID>?subscription-key=<LUIS_SUBSCRIPTION_KEY>&verbose=true&timezoneOffset=0&q=";
+            string URI = Settings.GetLuisUri();
 
             try
             {

@@ -54,7 +54,7 @@ namespace ZenleNo.Helpers
             }
         }
 
-        public static void SetUserDataBoolean(IDialogContext context, string key, bool value)
+        public static void SetUserDataBoolean(this IDialogContext context, string key, bool value)
         {
             try
             {
@@ -97,7 +97,7 @@ namespace ZenleNo.Helpers
             }
         }
 
-        public static string GetUserDataString(IDialogContext context, string key)
+        public static string GetUserDataString(this IDialogContext context, string key)
         {
             try
             {
@@ -110,7 +110,7 @@ namespace ZenleNo.Helpers
             }
         }
 
-        public static bool GetUserDataBoolean(IDialogContext context, string key)
+        public static bool GetUserDataBoolean(this IDialogContext context, string key)
         {
             try
             {

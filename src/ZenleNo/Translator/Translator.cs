@@ -1,4 +1,5 @@
 using ZenleNo.Helpers;
+using Common.Utilities;
 using System;
 using System.IO;
 using System.Net;

@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.ascx.cs" Inherits="ZenleNo.WebApiApplication" Language="C#" %>
