@@ -74,7 +74,15 @@ namespace StandIn
             {
                 while (listener.IsListening)
                 {
-                    var context = listener.GetContext();
+                    HttpListenerContext context;
+                    try
+                    {
+                        context = listener.GetContext();
+                    }
+                    catch (Exception) when (!listener.IsListening)
+                    {
+                        return;
+                    }
                     ThreadPool.QueueUserWorkItem(_ =>
                     {
                         try
@@ -156,7 +164,7 @@ namespace StandIn
                 score = intent.Value.Select(Words).Where(phrase => Contains(words, phrase))
                     .Select(phrase => (double)phrase.Length / words.Length).DefaultIfEmpty(0).Max()
             }).ToList();
-            intents.Add(new { intent = "None", score = 1 - intents.Max(i => i.score) });
+            intents.Add(new { intent = "None", score = intents.Max(i => i.score) > 0 ? 0.0 : 1 });
             intents = intents.OrderByDescending(i => i.score).ToList();
             return JsonConvert.SerializeObject(new { query, topScoringIntent = intents[0], intents, entities = new object[0] });
         }

@@ -47,7 +47,7 @@ namespace ZenleNo.Translator
             {
                 // The three arguments fill placeholders {0}, {1} and {2} of the message, in this
                 // order.
-                throw new BotException(ChatResponses.TranslateException, ex, new[] { inputText, outputLocale, inputLocale });
+                throw new BotException(ChatResponses.TranslateException, ex, new[] { inputText, inputLocale, outputLocale });
             }
         }
 
