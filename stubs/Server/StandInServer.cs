@@ -91,9 +91,11 @@ namespace StandIn
                         }
                         catch (Exception ex)
                         {
-                            Console.WriteLine(ex);
-                            context.Response.StatusCode = 500;
-                            context.Response.Close();
+                            // A request that HttpListener already answered (411 for a POST
+                            // without length) has no response left to abort.
+                            Console.WriteLine(ex.Message);
+                            if (!(ex is ObjectDisposedException))
+                                context.Response.Abort();
                         }
                     });
                 }
