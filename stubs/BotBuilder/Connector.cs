@@ -168,7 +168,8 @@ namespace Microsoft.Bot.Connector
 
         public T GetProperty<T>(string property)
         {
-            return Data.TryGetValue(property, out var value) && value is T typed ? typed : default(T);
+            new Builder.Dialogs.BotDataBag(Data).TryGetValue(property, out T value);
+            return value;
         }
 
         public void SetProperty<T>(string property, T value)
