@@ -131,7 +131,8 @@ namespace Microsoft.Bot.Builder.Dialogs
                 }
                 catch (Exception ex) when (frame.Resume != null)
                 {
-                    _stack.RemoveRange(_stack.IndexOf(frame), _stack.Count - _stack.IndexOf(frame));
+                    var at = _stack.IndexOf(frame);
+                    _stack.RemoveRange(at, _stack.Count - at);
                     _steps.Enqueue(() => frame.Resume(() => throw ex));
                 }
                 catch (Exception)
