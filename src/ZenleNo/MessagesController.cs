@@ -57,12 +57,12 @@ namespace ZenleNo
                 using (var scope = DialogModule.BeginLifetimeScope(Conversation.Container, message))
                 {
                     var client = scope.Resolve<IConnectorClient>();
-                    if (update.MembersAdded.Any())
+                    if (update.MembersAdded?.Any() == true)
                     {
                         var reply = message.CreateReply();
                         // The greeting is sent only when the first added member's name, in upper
                         // case, equals this text. Other joins get no reply.
-                        if (message.MembersAdded[0].Name.ToUpper() == "EPSCHATBOT")
+                        if (message.MembersAdded[0].Name?.ToUpper() == "EPSCHATBOT")
                         {
                             var userName = "";
 

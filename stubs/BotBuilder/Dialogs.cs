@@ -90,8 +90,8 @@ namespace Microsoft.Bot.Builder.Dialogs
     }
 
     /// <summary>
-    /// One conversation's dialog stack. Each frame keeps its pending handler until another Wait
-    /// replaces it; a child frame resumes its parent with its result or with its exception.
+    /// One conversation's dialog stack. A message takes the top frame's pending handler, which must
+    /// Wait again for the next one; a child frame resumes its parent with its result or with its exception.
     /// </summary>
     sealed class DialogContext : IDialogContext
     {
@@ -121,7 +121,12 @@ namespace Microsoft.Bot.Builder.Dialogs
                 _stack.Add(new Frame());
                 _steps.Enqueue(() => root.StartAsync(this));
             }
-            _steps.Enqueue(() => Top.Pending?.Invoke(() => message) ?? Task.CompletedTask);
+            _steps.Enqueue(() =>
+            {
+                var pending = Top.Pending ?? throw new InvalidOperationException("The dialog ended its last turn without waiting for a message.");
+                Top.Pending = null;
+                return pending(() => message);
+            });
             while (_steps.Count > 0)
             {
                 var frame = Top;
@@ -256,7 +261,10 @@ namespace Microsoft.Bot.Builder.Dialogs
                 if (choice != null)
                     context.Done(choice);
                 else if (_attempts-- > 0)
+                {
                     await context.PostAsync(_retry + "\n\n" + string.Join("\n\n", _options));
+                    context.Wait(MessageReceivedAsync);
+                }
                 else
                     throw new TooManyAttemptsException("Too many attempts");
             }

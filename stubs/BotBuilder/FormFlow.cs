@@ -121,6 +121,7 @@ namespace Microsoft.Bot.Builder.FormFlow
         {
             var text = ((await result).Text ?? "").Trim();
             var field = _fields[_step];
+            context.Wait(MessageReceivedAsync);
             switch (text.ToLowerInvariant())
             {
                 case "quit":

@@ -25,14 +25,18 @@ namespace ZenleNo.Tests
             var other = BotFixture.Activity("conversationUpdate", "join-user", "anna");
             other["membersAdded"] = new JArray(new JObject { ["id"] = "anna", ["name"] = "Anna" });
             var typing = BotFixture.Activity("typing", "typing", "anna");
+            var left = BotFixture.Activity("conversationUpdate", "left", "anna");
+            left["membersRemoved"] = new JArray(new JObject { ["id"] = "anna", ["name"] = "Anna" });
 
             Assert.Equal(HttpStatusCode.OK, (await _bot.Post(join)).StatusCode);
             Assert.Equal(HttpStatusCode.OK, (await _bot.Post(other)).StatusCode);
             Assert.Equal(HttpStatusCode.OK, (await _bot.Post(typing)).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, (await _bot.Post(left)).StatusCode);
 
             Assert.Equal("Welcome! I am the ePS Chatbot. Say Hi to start the conversation", (string)BotFixture.Replies("join-bot").Single()["text"]);
             Assert.Empty(BotFixture.Replies("join-user"));
             Assert.Empty(BotFixture.Replies("typing"));
+            Assert.Empty(BotFixture.Replies("left"));
         }
 
         [Fact]
@@ -51,6 +55,12 @@ namespace ZenleNo.Tests
             var texts = card.SelectTokens("$..text").Select(t => (string)t).ToList();
             Assert.Equal(new[] { "Hi Anna Berger", ChatResponses.SelectOption }, texts);
             Assert.Equal(new[] { "Find Order", "Reminder Mail", "ePS Access   ", "Order Document" }, card["actions"].Select(a => (string)a["data"]["Type"]));
+
+            var unnamed = BotFixture.Activity("message", "no-sender-id", "anna");
+            unnamed["from"] = new JObject { ["name"] = "Anna" };
+            unnamed["text"] = "hi";
+            Assert.Equal(HttpStatusCode.OK, (await _bot.Post(unnamed)).StatusCode);
+            Assert.Equal("Hi ", (string)BotFixture.Replies("no-sender-id").Single().SelectToken("$..items[0].text"));
         }
 
         [Fact]

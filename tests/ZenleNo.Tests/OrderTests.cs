@@ -80,6 +80,7 @@ namespace ZenleNo.Tests
             var chat = new Chat(_bot, "cara");
             await chat.Say("reminder mail");
             Assert.Equal(ChatResponses.Intent_OrderRequestRem, await chat.Say("Stop Reminder Mails"));
+            Assert.Equal(ChatResponses.IncorrectFormat, await chat.Say("M606060"));
             Assert.Equal(ChatResponses.ReminderDetailsText + "M606060/001" + ChatResponses.ReminderDetails, await chat.Say("M606060/001"));
             Assert.Equal(0L, _bot.Sql("SELECT ReminderMail FROM Orders WHERE OrderNo = 'M606060'"));
 
@@ -108,6 +109,7 @@ namespace ZenleNo.Tests
             await chat.Say("order status");
             Assert.Equal(ChatResponses.IncorrectFormat, await chat.Say("M101010"));
             Assert.Equal(ChatResponses.OrderNoError, await chat.Say("AB1234/1"));
+            Assert.Equal(ChatResponses.IncorrectFormat, await chat.Say(null, "Find Order"));
             Assert.StartsWith(Details, await chat.Say("M101010/001"));
         }
     }

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using StandIn;
 using Xunit;
+using ZenleNo.Helpers;
 
 namespace ZenleNo.Tests
 {
@@ -71,6 +72,7 @@ namespace ZenleNo.Tests
             var before = Incidents();
             Assert.Equal("You quit on Description -- Snow Incident creation has been cancelled", await chat.Say("quit"));
             Assert.Equal(before, Incidents());
+            Assert.Equal(ChatResponses.HappyToHelp, await chat.Say("thank you"));
         }
     }
 }

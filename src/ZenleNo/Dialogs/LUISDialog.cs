@@ -73,9 +73,8 @@ namespace ZenleNo.Dialogs
             }
             catch (Exception)
             {
-                // On failure this retries StartAsync without any limit. A failure that keeps
-                // repeating recurses again and again.
-                await StartAsync(context);
+                // The wait is already registered, so a failure is not retried: the same work would
+                // fail the same way again.
             }
         }
 
@@ -898,11 +897,10 @@ namespace ZenleNo.Dialogs
             (IDialogContext context, IMessageActivity message)
         {
             string[] userOrder = null;
-            var userinput = message.Text.Trim();
+            var userinput = (message.Text ?? "").Trim();
             Regex regx = new Regex(@"^[a-zA-Z0-9]{7}$");
             Regex regxAmend = new Regex(@"^[0-9]{3}$");
-            // Input without a slash is rejected here with no new wait registered, so the next
-            // message goes to whichever handler is already pending.
+            // Input without a slash is rejected here, and the user stays in order entry.
             if (userinput.Contains("/"))
             {
                 userOrder = userinput.Split('/');
@@ -910,12 +908,13 @@ namespace ZenleNo.Dialogs
             else
             {
                 await context.PostAsync(await ChatResponses.IncorrectFormat.ToUserLocale(context));
+                context.Wait(OrderReceivedAsync);
                 context.SetUserDataBoolean(BotStateKeys.OrderOK, false);
                 return userOrder;
             }
-            // The order number and amendment are only overwritten when there are exactly two
-            // parts. With "a/b/c" the values from an earlier turn stay in place and are the ones
-            // checked by the regexes below.
+            // The order number and amendment are only taken when there are exactly two parts. With
+            // "a/b/c" they are left empty, so the regexes below reject the input.
+            orderNo = amendment = string.Empty;
             if (userOrder.Count() > 0 && userOrder.Count() == 2)
             {
                 orderNo = userOrder[0].Trim();
@@ -1022,7 +1021,7 @@ namespace ZenleNo.Dialogs
             (IDialogContext context, IMessageActivity message)
         {
             string[] userOrder = null;
-            var userinput = message.Text.Trim();
+            var userinput = (message.Text ?? "").Trim();
             Regex regx = new Regex(@"^[a-zA-Z0-9]{7}$");
             Regex regxAmend = new Regex(@"^[0-9]{3}$");
             if (userinput.Contains("/"))
@@ -1032,12 +1031,14 @@ namespace ZenleNo.Dialogs
             else
             {
                 await context.PostAsync(await ChatResponses.IncorrectFormat.ToUserLocale(context));
+                context.Wait(StopReminderAsync);
                 context.SetUserDataBoolean(BotStateKeys.OrderOK, false);
                 return userOrder;
             }
             // This split and check follow the same rules as CheckOrderReceivedValues. On a
             // mismatch, however, the user stays in StopReminderAsync and OrderOK is left
             // unchanged.
+            orderNo = amendment = string.Empty;
             if (userOrder.Count() > 0 && userOrder.Count() == 2)
             {
                 orderNo = userOrder[0].Trim();
@@ -1128,9 +1129,8 @@ namespace ZenleNo.Dialogs
                     reply = "Sorry, I've had a short circuit. Please try again.";
                 }
 
-                // No wait is registered after a cancel, so the next message goes to whatever
-                // handler is still pending.
                 await context.PostAsync(reply);
+                context.Wait(MessageReceivedAsync);
             }
         }
 
@@ -1139,6 +1139,7 @@ namespace ZenleNo.Dialogs
             try
             {
                 await context.PostAsync(await ChatResponses.HappyToHelp.ToUserLocale(context));
+                context.Wait(MessageReceivedAsync);
             }
             catch (Exception)
             {
