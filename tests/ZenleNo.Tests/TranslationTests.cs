@@ -39,6 +39,12 @@ namespace ZenleNo.Tests
         }
 
         [Fact]
+        public async Task A_language_code_that_cannot_be_saved_fails_the_detection()
+        {
+            await Assert.ThrowsAsync<NullReferenceException>(() => TranslationHandler.DetectAndTranslate(new Activity { ChannelId = "test", Text = "Hallo" }));
+        }
+
+        [Fact]
         public async Task Without_the_translator_detection_and_translation_fail_with_their_texts()
         {
             _bot.StopServices();

@@ -1,6 +1,7 @@
 using Microsoft.Bot.Builder.Dialogs;
 using Microsoft.Bot.Connector;
 using System;
+using System.Threading.Tasks;
 
 namespace ZenleNo.Helpers
 {
@@ -10,7 +11,7 @@ namespace ZenleNo.Helpers
         /// Goes through the state client by channel and user id, not through dialog context. Both
         /// overloads share the key "LanguageCode".
         /// </summary>
-        public static async void SetUserLanguageCode(Activity activity, string languageCode)
+        public static async Task SetUserLanguageCode(Activity activity, string languageCode)
         {
             try
             {

@@ -20,7 +20,7 @@ namespace ZenleNo.Translator
         public static async Task<string> DetectAndTranslate(Activity activity)
         {
             var inputLanguageCode = await DoLanguageDetection(activity.Text);
-            StateHelper.SetUserLanguageCode(activity, inputLanguageCode);
+            await StateHelper.SetUserLanguageCode(activity, inputLanguageCode);
 
             // The check ignores case: "EN" also skips translation, and English text is returned
             // untouched.

@@ -85,22 +85,25 @@ namespace ZenleNo.Translator
 
             translationWebRequest.Headers.Add("Authorization", "Bearer " + Token);
 
-            System.IO.Stream stream = translationWebRequest.GetResponse().GetResponseStream();
+            using (WebResponse response = translationWebRequest.GetResponse())
+            using (System.IO.Stream stream = response.GetResponseStream())
+            {
+                // The body is read as UTF-8 whatever the response headers say.
+                var encode = System.Text.Encoding.GetEncoding("utf-8");
 
-            // The body is read as UTF-8 whatever the response headers say.
-            var encode = System.Text.Encoding.GetEncoding("utf-8");
+                using (StreamReader translatedStream = new StreamReader(stream, encode))
+                {
+                    System.Xml.XmlDocument xmlResponse = new System.Xml.XmlDocument();
+                    // With no resolver, external entities and DTDs in the reply are not fetched.
+                    xmlResponse.XmlResolver = null;
 
-            StreamReader translatedStream = new StreamReader(stream, encode);
+                    xmlResponse.LoadXml(translatedStream.ReadToEnd());
 
-            System.Xml.XmlDocument xmlResponse = new System.Xml.XmlDocument();
-            // With no resolver, external entities and DTDs in the reply are not fetched.
-            xmlResponse.XmlResolver = null;
-
-            xmlResponse.LoadXml(translatedStream.ReadToEnd());
-
-            // InnerText joins the text of every node. A reply made of one string element yields
-            // just the translated text or the language code.
-            return xmlResponse.InnerText;
+                    // InnerText joins the text of every node. A reply made of one string element
+                    // yields just the translated text or the language code.
+                    return xmlResponse.InnerText;
+                }
+            }
         }
 
         internal async Task<string> GetTokenForTranslator()
@@ -108,21 +111,22 @@ namespace ZenleNo.Translator
             try
             {
                 // Get Client Token from Azure Market Place. Client Token is valid for 10 Minutes. Check documentation https://www.microsoft.com/en-us/translator/getstarted.aspx
-                var client = GetHttpClient();
+                using (var client = GetHttpClient())
+                {
+                    // The client secret is appended straight onto the token URI, with no separator
+                    // or encoding added.
+                    var tokenURI = Settings.GetTokenUri() + Settings.GetTranslatorClientSecret();
 
-                // The client secret is appended straight onto the token URI, with no separator or
-                // encoding added.
-                var tokenURI = Settings.GetTokenUri() + Settings.GetTranslatorClientSecret();
+                    // The content of a fresh HttpRequestMessage is null, so the POST has no body.
+                    var response = await client.PostAsync(tokenURI, new HttpRequestMessage().Content);
 
-                // The content of a fresh HttpRequestMessage is null, so the POST has no body.
-                var response = await client.PostAsync(tokenURI, new HttpRequestMessage().Content);
+                    // A non-2xx status throws HttpRequestException here instead of returning an
+                    // error body as a token.
+                    response.EnsureSuccessStatusCode();
 
-                // A non-2xx status throws HttpRequestException here instead of returning an error
-                // body as a token.
-                response.EnsureSuccessStatusCode();
-
-                // The whole response body becomes the token, used as is in "Bearer " + Token.
-                return await response?.Content.ReadAsStringAsync();
+                    // The whole response body becomes the token, used as is in "Bearer " + Token.
+                    return await response?.Content.ReadAsStringAsync();
+                }
             }
             catch (Exception ex)
             {
