@@ -27,6 +27,13 @@ namespace ZenleNo.Tests
             chat = new Chat(_bot, "ben");
             await chat.Say("order status");
             Assert.Equal(ChatResponses.NotFoundOrder, await chat.Say("M303030/002"));
+
+            // after an order the reminder status did not find, the status is given as such
+            await chat.Say("reminder mail");
+            await chat.Say("Reminder Email Status");
+            Assert.Equal(ChatResponses.NotFoundOrder, await chat.Say("M303030/002"));
+            await chat.Say("order status");
+            Assert.Equal(Details + ChatResponses.BuyerStatusText + "New " + ChatResponses.SupplierStatusText + "New", await chat.Say("M101010/001"));
         }
 
         [Fact]

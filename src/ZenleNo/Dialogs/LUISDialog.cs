@@ -769,6 +769,8 @@ namespace ZenleNo.Dialogs
                 context.Wait(MessageReceivedAsync);
                 context.SetUserDataBoolean(BotStateKeys.OrderOK, false);
                 context.SetUserDataBoolean(BotStateKeys.FindOrder, false);
+                context.SetUserDataBoolean(BotStateKeys.Reminder, false);
+                context.SetUserDataBoolean(BotStateKeys.OrderStatus, false);
             }
             else
             {
