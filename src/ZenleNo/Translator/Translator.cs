@@ -85,24 +85,21 @@ namespace ZenleNo.Translator
 
             translationWebRequest.Headers.Add("Authorization", "Bearer " + Token);
 
+            // The body is read as UTF-8 whatever the response headers say.
+            var encode = System.Text.Encoding.GetEncoding("utf-8");
+
             using (WebResponse response = translationWebRequest.GetResponse())
-            using (System.IO.Stream stream = response.GetResponseStream())
+            using (StreamReader translatedStream = new StreamReader(response.GetResponseStream(), encode))
             {
-                // The body is read as UTF-8 whatever the response headers say.
-                var encode = System.Text.Encoding.GetEncoding("utf-8");
+                System.Xml.XmlDocument xmlResponse = new System.Xml.XmlDocument();
+                // With no resolver, external entities and DTDs in the reply are not fetched.
+                xmlResponse.XmlResolver = null;
 
-                using (StreamReader translatedStream = new StreamReader(stream, encode))
-                {
-                    System.Xml.XmlDocument xmlResponse = new System.Xml.XmlDocument();
-                    // With no resolver, external entities and DTDs in the reply are not fetched.
-                    xmlResponse.XmlResolver = null;
+                xmlResponse.LoadXml(translatedStream.ReadToEnd());
 
-                    xmlResponse.LoadXml(translatedStream.ReadToEnd());
-
-                    // InnerText joins the text of every node. A reply made of one string element
-                    // yields just the translated text or the language code.
-                    return xmlResponse.InnerText;
-                }
+                // InnerText joins the text of every node. A reply made of one string element yields
+                // just the translated text or the language code.
+                return xmlResponse.InnerText;
             }
         }
 
