@@ -1,1 +1,1 @@
-<%@ Application Codebehind="Global.ascx.cs" Inherits="ZenleNo.WebApiApplication" Language="C#" %>
+<%@ Application Codebehind="Global.asax.cs" Inherits="ZenleNo.WebApiApplication" Language="C#" %>
