@@ -292,7 +292,7 @@ namespace ZenleNo.Dialogs
                 // The response is decoded as ASCII, so any non-ASCII characters in the LUIS JSON
                 // are replaced.
                 Encoding ec = System.Text.Encoding.ASCII;
-                LUIS res = new BOt.JSONUtils.LUIS();
+                LUIS res;
 
                 // Response stream from LUIS
                 using (System.IO.StreamReader sr = new System.IO.StreamReader(response.GetResponseStream(), ec))
@@ -580,10 +580,10 @@ namespace ZenleNo.Dialogs
                     {
                         // This repeats the count above with a trailing space, so the message
                         // reads, for example, "3 " followed by the localized count text.
-                        var orderDate = string.Format("{0} ", (from o in orderInfo
-                                                               where o.OrderDate >= DateTime.Now.AddMonths(-6)
-                                                               select (o.OrderNo + "/" + o.OrderVer)).Count());
-                        var msg = orderDate + await (ChatResponses.UserOrderCountText + ChatResponses.UserOrdersText).ToUserLocale(context);
+                        var orderCountText = string.Format("{0} ", (from o in orderInfo
+                                                                     where o.OrderDate >= DateTime.Now.AddMonths(-6)
+                                                                     select (o.OrderNo + "/" + o.OrderVer)).Count());
+                        var msg = orderCountText + await (ChatResponses.UserOrderCountText + ChatResponses.UserOrdersText).ToUserLocale(context);
 
                         var orders = (from o in orderInfo
                                       where o.OrderDate >= DateTime.Now.AddMonths(-6)
@@ -593,9 +593,8 @@ namespace ZenleNo.Dialogs
                         // by blank lines.
                         msg = orders.Aggregate(msg, (current, order) => current + "\r\n\r\n\r\n" + order);
 
-                        var sameLine = string.Format("{0}", "\r\n\r\n\r\n");
                         var ContactMessage = await ChatResponses.ContactSupport.ToUserLocale(context);
-                        msg = msg + sameLine + ContactMessage;
+                        msg = msg + "\r\n\r\n\r\n" + ContactMessage;
 
                         await context.PostAsync(msg);
                     }
@@ -652,12 +651,7 @@ namespace ZenleNo.Dialogs
                     // nothing.
                     foreach (var ord in orderInfo)
                     {
-                        var supplierStatus = ord.Status.ToString();
-                        var buyerStatus = ord.StatusBuy.ToString();
-
-                        // The string values assigned just above are overwritten here, because both
-                        // out parameters are always assigned by this call.
-                        CheckBuyerSupplierStatus(ord, out supplierStatus, out buyerStatus);
+                        CheckBuyerSupplierStatus(ord, out string supplierStatus, out string buyerStatus);
                         await ProcessRequest(context, orderInfo, ord, supplierStatus, buyerStatus);
                     }
                 }
@@ -947,8 +941,7 @@ namespace ZenleNo.Dialogs
 
         public virtual async Task StopReminderAsync(IDialogContext context, IAwaitable<IMessageActivity> result)
         {
-            var activity = await result;
-            var message = activity;
+            var message = await result;
             var orderInfo = new List<OrderDomain.Model.DomainLayer.Entities.Main>();
             int ReminderStop = 0;
             var userOrder = await CheckStopReminderValues(context, message);
