@@ -38,8 +38,7 @@ namespace ZenleNo
                 // The returned activity is discarded, and the channel always gets 200 OK below.
                 HandleSystemMessage(activity);
             }
-            var response = Request.CreateResponse(HttpStatusCode.OK);
-            return response;
+            return Request.CreateResponse(HttpStatusCode.OK);
         }
 
         private Activity HandleSystemMessage(Activity message)
@@ -64,9 +63,7 @@ namespace ZenleNo
                         // case, equals this text. Other joins get no reply.
                         if (message.MembersAdded[0].Name?.ToUpper() == "EPSCHATBOT")
                         {
-                            var userName = "";
-
-                            reply.Text = userName + "Welcome! I am the ePS Chatbot. Say Hi to start the conversation";
+                            reply.Text = "Welcome! I am the ePS Chatbot. Say Hi to start the conversation";
                             client.Conversations.ReplyToActivity(reply);
                         }
                     }

@@ -68,8 +68,7 @@ namespace ZenleNo.Translator
         public static async Task<string> DoTranslation(string inputText, string inputLocale, string outputLocale)
         {
             var translator = new Translator();
-            string translation = await translator.Translate(inputText, inputLocale, outputLocale);
-            return translation;
+            return await translator.Translate(inputText, inputLocale, outputLocale);
         }
 
         private static async Task<string> DoLanguageDetection(string input)
